@@ -1,0 +1,31 @@
+using Newtonsoft.Json;
+using System.Collections.Generic;
+
+namespace NGTM.Model.Commands
+{
+    /// <summary>
+    /// Requests entries from a session by index. Indexes are sent as given, in list order.
+    /// </summary>
+    public class TMEWindow
+    {
+        [JsonProperty("name")]
+        public string CommandName { get; private set; }
+
+        [JsonProperty("TM")]
+        public string TranslationMemoryName { get; private set; }
+
+        [JsonProperty("scopeHandle")]
+        public string ScopeHandle { get; private set; }
+
+        [JsonProperty("scopeIndexList")]
+        public List<int> ScopeIndexList { get; private set; }
+
+        public TMEWindow(string tmName, string scopeHandle, List<int> scopeIndexList)
+        {
+            CommandName = "TMEWindow";
+            this.TranslationMemoryName = tmName;
+            this.ScopeHandle = scopeHandle;
+            this.ScopeIndexList = scopeIndexList;
+        }
+    }
+}
