@@ -60,7 +60,7 @@ namespace RentaZo.DocConverters.MSPowerPoint.Interop
 				control = true;
 			}
 
-			if (c == (char)57376 && this.Count > 0 && ((LetterItem)this.list[this.Count - 1]).Char == c)
+			if (c == (char)57376 && this.Count > 0 && ((LetterItem)this.list[this.list.Count - 1]).Char == c)
 			{
 				return;
 			}

@@ -13,7 +13,7 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Threading;
-using Bridarix.Utils;
+using Kilgray.Utils;
 
 
 namespace RentaZo.DocConverters.MSPowerPoint.Interop
@@ -578,8 +578,8 @@ namespace RentaZo.DocConverters.MSPowerPoint.Interop
         if (this.Cancelled)
         {
           Cancel();
-          // Adds a NUL character after cancelling, which signals the end of input to the caller.
-          buffer.AddChar('\x0', true);
+          // Returns a NUL character after cancelling (Cancel drops the buffer), which signals the end of input to the caller.
+          return '\x0';
         }
 
         if (buffer.Count == 0)

@@ -1,0 +1,21 @@
+namespace RentaZo.DocConverters.MSPowerPoint
+{
+    /// <summary>
+    /// How a presentation is imported.
+    /// </summary>
+    public class MSPowerPointConverterConfiguration
+    {
+        public enum MSPowerPointImportType
+        {
+            /// <summary>Segments labelled in a working copy over PowerPoint.</summary>
+            Segment,
+            /// <summary>The base converter's own way.</summary>
+            Simple
+        }
+
+        public MSPowerPointImportType ImportType { get; set; } = MSPowerPointImportType.Segment;
+
+        /// <summary>Imports the slide master's shapes and footer too.</summary>
+        public bool IncludeSlideMaster { get; set; }
+    }
+}

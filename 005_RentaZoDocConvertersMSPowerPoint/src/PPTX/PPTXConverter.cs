@@ -1,0 +1,9 @@
+namespace RentaZo.DocConverters.PPTX
+{
+    /// <summary>
+    /// The converter of the PPTX path, which MSPowerPointConverter creates through CreatePPTXConverter.
+    /// </summary>
+    public class PPTXConverter
+    {
+    }
+}

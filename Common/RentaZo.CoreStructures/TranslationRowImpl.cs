@@ -1,0 +1,9 @@
+namespace RentaZo.CoreStructures
+{
+    /// <summary>
+    /// One row of the translation grid; handed to ExportDocument.
+    /// </summary>
+    public class TranslationRowImpl
+    {
+    }
+}

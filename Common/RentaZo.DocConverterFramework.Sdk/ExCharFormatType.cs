@@ -1,0 +1,10 @@
+namespace RentaZo.DocConverterFramework.Sdk
+{
+    public enum ExCharFormatType
+    {
+        Bold,
+        Italic,
+        Underline,
+        Underlined = Underline
+    }
+}

@@ -1,0 +1,11 @@
+namespace RentaZo.DocConverterFramework.Sdk
+{
+    /// <summary>
+    /// What kind of HTML Convert2Htmlp is given.
+    /// </summary>
+    public enum SourceType
+    {
+        HTML_Content_Dir,
+        PREVIEW
+    }
+}
