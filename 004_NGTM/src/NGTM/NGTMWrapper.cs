@@ -197,6 +197,31 @@ namespace NGTM
                 throw new TMDetachFailedException(cmd.Value.TranslationMemoryName, res.ErrorObj?.Text);
         }
 
+        /// <exception cref="TMRenameFailedException">The old name is not found, the new name is taken or the move failed</exception>
+        public void Rename(Command<Rename> cmd)
+        {
+            NGTM.Model.Commands.Command<Rename> res;
+            var isSuccessful = NGTMEngineLibHandler.Instance.Command(cmd, out res);
+
+            if (!isSuccessful)
+                throw new TMRenameFailedException(cmd.Value.TranslationMemoryOldName, cmd.Value.TranslationMemoryNewName, cmd.Value.TranslationMemoryNewPath, res?.ErrorObj?.Text ?? "");
+        }
+
+        /// <exception cref="TMAlreadyRegisteredWithLocationException">The location is registered for a different TM</exception>
+        /// <exception cref="TMRegisterFailedException">The register failed for any other reason, e.g. the name is taken</exception>
+        public RegisterResult Register(Command<Register> cmd)
+        {
+            RegisterResult result;
+            var isSuccessful = NGTMEngineLibHandler.Instance.Command(cmd, out result);
+
+            if (!isSuccessful)
+                if (result?.ErrorObj?.ExceptionId == Command<Register>.Error.ExceptionIdType.TMAlreadyRegisteredWithLocationException)
+                    throw new TMAlreadyRegisteredWithLocationException(cmd.Value.TranslationMemoryName, cmd.Value.TMPath);
+                else
+                    throw new TMRegisterFailedException(cmd.Value.TranslationMemoryName, result?.ErrorObj?.Text ?? "");
+            return result;
+        }
+
         /// <exception cref="GetPropertiesFailedException">Thrown when operation failed to execute</exception>
         public GetTMPropertiesResult GetProperties(Command<GetProperties> cmd)
         {
