@@ -39,6 +39,7 @@ namespace Convert
                         return import(args[1], args[2], args.Skip(3).ToList());
                     case "export" when args.Length == 4:
                         return export(args[1], args[2], args[3]);
+                    case "trados-prepare": case "trados-finish": return Trados.Run(args);
                     default:
                         Console.Error.WriteLine("usage: Convert import <file> <workdir> [--preview] [--master]\n       Convert export <workdir> <translations.txt> <target>");
                         return 2;

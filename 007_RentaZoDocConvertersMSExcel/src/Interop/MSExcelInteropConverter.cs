@@ -8,9 +8,9 @@ using RentaZo.Common;
 using System.Reflection;
 using System.Text;
 using System.IO;
-using Bridarix.Utils;
+using Kilgray.Utils;
 using System.Threading;
-using AppDefines = Bridarix.Utils.AppDefines;
+using AppDefines = Kilgray.Utils.AppDefines;
 using System.Globalization;
 using RentaZo.DocConverterFramework.Sdk;
 using System.IO.Abstractions;
@@ -193,14 +193,16 @@ namespace RentaZo.DocConverters.MSExcel.Interop
 				sheet.Activate();
 			}
 
-			// If activation did not take effect, the sheet is treated as protected. It is left
-			// with maxRow and maxCol at -1, so the caller moves on.
+			// If activation did not take effect, the sheet is treated as protected. It is
+			// skipped, and the next sheet is measured instead.
 			if (!sheet.Equals(destWorkbook.ActiveSheet))
 			{
 				if (!silent && sourceWorkbook != null && !AppDefines.RunningInNonInteractiveEnvironment)
 				{
 					AddMessageToProgressDlg(RentaZoResourceManager.Instance.GetString("ExcelImport.DocumentProtected.Worksheet"), true);
 				}
+				i++;
+				MeasureWorkSheet(ref i, putEof, silent);
 				return;
 			}
 			if (sourceWorkbook != null)
@@ -240,6 +242,8 @@ namespace RentaZo.DocConverters.MSExcel.Interop
 			}
 			// Rows are not trimmed; maxRow is the used range's last row.
 			maxRow = usedRange.EndRow;
+			if (filterConfig.LinearizationDir == LinearizationDirOptions.RowsRightToLeft || filterConfig.LinearizationDir == LinearizationDirOptions.ColumnsRightToLeft)
+				currentCol = maxCol;
 		}
 		public bool IsValid(object obj)
 		{
@@ -1486,6 +1490,7 @@ namespace RentaZo.DocConverters.MSExcel.Interop
 				buffer = null;
 				lastProcessedtf = null;
 				lastProcessedCell = null;
+				shapeListForCurrentWorksheet = null;
 
 				if (sourceWorkbook != null)
 				{
