@@ -5,8 +5,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using RentaZo.MTInterfaces;
-using RentaZo.AddInCommon;
-using RentaZo.MTInterfaces.Resourcing;
 using RentaZo.Tortalia.src.Models;
 
 namespace DraviRio
