@@ -10,9 +10,7 @@ using System.ComponentModel;
 using System.Reflection;
 
 using RentaZo.Controls;
-using RentaZo.TranslationMemory.GUI;
 using RentaZo.Common;
-using RentaZo.Controls.TranslationMemory;
 using Kilgray.Utils;
 using RentaZo.TranslationMemory.Common;
 using RentaZo.Common.ResFx;
@@ -21,8 +19,6 @@ using RentaZo.TranslationMemory;
 using TM = RentaZo.TranslationMemory;
 using RentaZo.TranslationEnvironment.Common;
 
-using RentaZo.Common.Model.Import;
-using RentaZo.Common.Exceptions;
 using RentaZo.TranslationEnvironment.Settings;
 
 namespace ClipboardLookupTool
