@@ -42,7 +42,7 @@ static class Program
         {
             case "create":
                 ngtm.Create(new Command<Create>(new Create(a[1], null, new CoreTMProperties(
-                    new ImmutableTMProperties(MutableTMProperties.ContextType.None, a[2], a[3], reverse), new MutableTMProperties()))));
+                    new ImmutableTMProperties(MutableTMProperties.ContextType.None, a[2], a[3], reverse, guid: Guid.NewGuid().ToString()), new MutableTMProperties()))));
                 Console.WriteLine($"  created {a[1]} ({a[2]} -> {a[3]}{(reverse ? ", reverse lookup allowed" : "")})");
                 break;
             case "add":
