@@ -9,13 +9,7 @@ namespace RentaZo.DocConverters.MSPowerPoint
     /// </summary>
     public abstract class MSPowerPointConverter : CharacterBasedConverterBase
     {
-        protected MSPowerPointConverterConfiguration configuration = new MSPowerPointConverterConfiguration();
-
-        public MSPowerPointConverterConfiguration Configuration
-        {
-            get { return configuration; }
-            set { configuration = value; }
-        }
+        public MSPowerPointConverterConfiguration configuration = new MSPowerPointConverterConfiguration();
 
         /// <summary>
         /// Whether resaves go through the conversion library; it can't be had, so they go through

@@ -8,9 +8,7 @@ namespace RentaZo.DocConverters.MSPowerPoint
         public enum MSPowerPointImportType
         {
             /// <summary>Segments labelled in a working copy over PowerPoint.</summary>
-            Segment,
-            /// <summary>The base converter's own way.</summary>
-            Simple
+            Segment
         }
 
         public MSPowerPointImportType ImportType { get; set; } = MSPowerPointImportType.Segment;

@@ -842,13 +842,12 @@ namespace RentaZo.DocConverters.MSPowerPoint.Interop
             tev.Text = textToSearchIn.Substring(0, iPos) + segmentPartStringID + textToSearchIn.Substring(iPos + searchString.Length);
             // The next search starts just past the inserted label, so repeated identical text is
             // labelled in order.
-            lastProcessedtrPos = iPos + segmentPartStringID.Length - 1;
+            lastProcessedtrPos = iPos + segmentPartStringID.Length;
           }
           else
           {
-            // A miss sets -1 here. The next call on the same text effect passes it to IndexOf as
-            // the start index.
-            lastProcessedtrPos = -1;
+            // A miss starts the next search on the same text effect from the beginning.
+            lastProcessedtrPos = 0;
           }
           lastProcessedtr = aktLetter.TextBox.TextEffect;
           return null;

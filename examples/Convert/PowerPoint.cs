@@ -10,7 +10,7 @@ namespace Convert
         public static CharacterBasedConverterBase Create(ICollection<string> flags)
         {
             MSPowerPointInteropConverter converter = new MSPowerPointInteropConverter();
-            converter.Configuration.IncludeSlideMaster = flags.Contains("--master");
+            converter.configuration.IncludeSlideMaster = flags.Contains("--master");
             return converter;
         }
     }

@@ -42,7 +42,7 @@ namespace BackEnd.Tests.PowerPoint
         private ExSegmentCollection import(string file, bool master = false, bool preview = false, MSPowerPointInteropConverter converter = null)
         {
             converter = converter ?? new MSPowerPointInteropConverter();
-            converter.Configuration.IncludeSlideMaster = master;
+            converter.configuration.IncludeSlideMaster = master;
             return converter.Import(file, Path.Combine(dir, "work"), preview);
         }
 
@@ -158,6 +158,15 @@ namespace BackEnd.Tests.PowerPoint
             TextRangeWrapper first = text(open(mrd(file)), 1, 1);
             Assert.Equal("L1L2", first.Text);
             Assert.Equal(30f, first.Characters(3, 2).Font.Size);
+        }
+
+        [Fact]
+        public void TextEffect_SearchGoesOnPastEachLabel_AndFromTheStartAfterAMiss()
+        {
+            string file = write("{\"type\":\"textEffect\",\"text\":\"Big\\rsale\\u000bnow\\u000b2\"}");
+
+            Assert.Equal("Bigsalenow2", import(file).Single().Text);
+            Assert.Equal("Big\rsale\vL2\vL3", open(mrd(file)).Slides.Index(1).Shapes.Item(1).TextEffect.Text);
         }
 
         [Fact]
