@@ -9,9 +9,9 @@ namespace RentaZo.DocConverters.WordInteropWrappers
     public class ApplicationClassWrapper
     {
         /// <summary>
-        /// The LibreOffice command; Word counts as installed when it can be found.
+        /// The LibreOffice command; Word counts as installed when it is on PATH.
         /// </summary>
-        public static string SofficePath { get; set; } = "soffice";
+        private const string Soffice = "soffice";
 
         private readonly string workFolder = Path.Combine(Path.GetTempPath(), "wordstandin-" + Guid.NewGuid().ToString("N"));
 
@@ -25,10 +25,8 @@ namespace RentaZo.DocConverters.WordInteropWrappers
 
         public static bool IsInstalled()
         {
-            if (Path.IsPathRooted(SofficePath))
-                return File.Exists(SofficePath);
             foreach (string dir in (Environment.GetEnvironmentVariable("PATH") ?? "").Split(Path.PathSeparator))
-                if (dir.Length > 0 && File.Exists(Path.Combine(dir, SofficePath)))
+                if (dir.Length > 0 && File.Exists(Path.Combine(dir, Soffice)))
                     return true;
             return false;
         }
@@ -57,7 +55,7 @@ namespace RentaZo.DocConverters.WordInteropWrappers
                 default: throw new ArgumentException("Unsupported save format: " + format);
             }
             string outDir = NewFolder();
-            var start = new ProcessStartInfo(SofficePath,
+            var start = new ProcessStartInfo(Soffice,
                 $"\"-env:UserInstallation={new Uri(Path.Combine(workFolder, "profile")).AbsoluteUri}\" --headless --convert-to \"{filter}\" --outdir \"{outDir}\" \"{sourcePath}\"")
             {
                 UseShellExecute = false,

@@ -24,6 +24,7 @@ namespace BackEnd.Tests.Trados
 
         private readonly string dir = Path.Combine(Path.GetTempPath(), "trados-tests-" + Guid.NewGuid().ToString("N"));
         private readonly string rtfPath;
+        private readonly string path = Environment.GetEnvironmentVariable("PATH");
 
         public BilingualRTFConverterTests()
         {
@@ -34,7 +35,7 @@ namespace BackEnd.Tests.Trados
 
         public void Dispose()
         {
-            ApplicationClassWrapper.SofficePath = "soffice";
+            Environment.SetEnvironmentVariable("PATH", path);
             Directory.Delete(dir, true);
         }
 
@@ -91,7 +92,7 @@ namespace BackEnd.Tests.Trados
         public void EachStep_UsesLibrary_WhenSettingsAskOrWordIsMissing(bool useLibrary, bool wordInstalled)
         {
             if (!wordInstalled)
-                ApplicationClassWrapper.SofficePath = Path.Combine(dir, "no-soffice");
+                Environment.SetEnvironmentVariable("PATH", dir);
             var host = new RecordingHost(dir) { UseLibrary = useLibrary };
             var interop = new WordInteropOperations(host);
 
