@@ -23,7 +23,7 @@ typedef std::u16string u16;
 namespace {
 const int kVersion = 2;
 struct TM { std::string dir; json d; int users = 0; };
-struct View { std::string tm; json scope; std::vector<uint64_t> ids; std::vector<bool> heads; };
+struct View { json scope; std::vector<uint64_t> ids; std::vector<bool> heads; };
 std::recursive_mutex mu;
 std::mutex progMu;
 std::map<std::string, int> progress;
@@ -597,7 +597,7 @@ bool run(const std::string& name, const json& c, json& rep) {
     // TM editor
     std::pair<std::string, std::string> key{S(c, "TM"), S(c, "scopeHandle")};
     if (name == "TMEStart") {
-        View& v = views[key]; v.tm = key.first; v.scope = at(c, "scope"); build(v, *t);
+        View& v = views[key]; v.scope = at(c, "scope"); build(v, *t);
         rep["result"] = {{"size", v.ids.size()}};
         return true;
     }

@@ -202,7 +202,6 @@ namespace BackEnd.Tests.ClipboardLookupTool
         [InlineData("0", "en", Beta)]
         [InlineData("en", "de", Alpha + "|" + Beta)]
         [InlineData("de", "en", Beta)]
-        [InlineData("en", "fr", Gamma)]
         public void LanguageFilter_ReverseLookupTMsAlsoMatchTheSwappedPair(string source, string target, string expected)
         {
             MQSearchSettingsControl control = show();

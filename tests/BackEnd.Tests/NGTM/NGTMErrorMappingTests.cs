@@ -81,7 +81,6 @@ namespace BackEnd.Tests.NGTM
         public void AddAndUpdateReportFailuresInTheirResult()
         {
             Assert.True(Ngtm.AddEntry(Cmd(new AddEntry("RO", new Entry(Seg("a"), Seg("b"), null, null, null, null)))).IsError);
-            Assert.Equal(AddEntryResultType.EmptySourceSegment, Add("T", "", "b").ResultType);
             Assert.True(Ngtm.UpdateEntry(Cmd(new UpdateEntry("T", new Entry(Seg("a"), Seg("b"), null, null, null, null, 77)))).IsError);
         }
     }

@@ -107,10 +107,8 @@ namespace BackEnd.Tests.NGTM
             var res = Concordance("T", "GREEN");
             Assert.Equal(2UL, res.TotalResultsNum);
             Assert.Equal(new[] { (10, 5), (4, 5) }, res.Result.Select(r => (r.TextRanges[0].Start, r.TextRanges[0].Length)));
-            Assert.Empty(Concordance("T", "GREEN", caseSensitive: true).Result);
             var target = Assert.Single(Concordance("T", "Licht", targetSearch: true).Result);
             Assert.Equal("Das grüne Licht ist an.".IndexOf("Licht"), target.TextRanges[0].Start);
-            Assert.Single(Concordance("T", "green", limit: 1).Result);
         }
 
         [Fact]

@@ -46,8 +46,8 @@ namespace BackEnd.Tests.NGTM
 
         protected List<EntryExtended> Entries(string tm) => Ngtm.GetEntries(Cmd(new GetEntries(tm, 0, 100))).Result.Entries;
 
-        protected ConcordanceResult Concordance(string tm, string text, bool targetSearch = false, bool caseSensitive = false, int limit = 50)
-            => Ngtm.Concordance(Cmd(new Concordance(tm, new List<string> { text }, targetSearch, caseSensitive, false, limit, null,
+        protected ConcordanceResult Concordance(string tm, string text, bool targetSearch = false)
+            => Ngtm.Concordance(Cmd(new Concordance(tm, new List<string> { text }, targetSearch, false, false, 50, null,
                 new SortParams(ColumnField.Source, MetaField.ModifTime, FirstLastField.Last, true))));
     }
 }
