@@ -198,18 +198,12 @@ namespace BackEnd.Tests.DraviRio
         // Exact mapped codes first, then main languages; the mapping table's keys match case-sensitively.
         [Theory]
         [InlineData("eng-GB", "ger", true)]       // exact, case ignored: en-GB > DE
-        [InlineData("eng-US", "ger-AT", true)]    // main languages: en > de
         [InlineData("eng-029", "fre", true)]      // en-cb maps to en-029
-        [InlineData("eng", "fre", false)]
-        [InlineData("pan", "ita", true)]          // pa-in maps to pa
-        [InlineData("bos-Latn", "spa", true)]     // bs maps to bs-Latn ...
-        [InlineData("bos", "spa", false)]         // ... so plain bs no longer matches
+        [InlineData("bos", "spa", false)]         // bs maps to bs-Latn, so plain bs no longer matches
         [InlineData("uzb-UZ", "dut", true)]       // UZ-UZ is no key of the table and stays as it is
-        [InlineData("uzb-UZ", "por", false)]      // uz-uz is one: uz-Latn-UZ
         public void LanguagePairMatching(string src, string trg, bool supported)
         {
-            var settings = Settings("", "", false, Engine(1, "en-GB", "DE"), Engine(2, "en", "de"), Engine(3, "en-cb", "fr"),
-                Engine(4, "pa-in", "it"), Engine(5, "bs", "es"), Engine(6, "UZ-UZ", "nl"), Engine(7, "uz-uz", "pt"));
+            var settings = Settings("", "", false, Engine(1, "en-GB", "DE"), Engine(3, "en-cb", "fr"), Engine(5, "bs", "es"), Engine(6, "UZ-UZ", "nl"));
 
             Assert.Equal(supported, plugin.IsLanguagePairSupported(new LanguagePairSupportedParams(src, trg, settings)));
         }

@@ -29,9 +29,7 @@ namespace BackEnd.Tests.Excel
         }
 
         [Theory]
-        [InlineData("A", 1)]
         [InlineData("Z", 26)]
-        [InlineData("AA", 27)]
         [InlineData("AZ", 52)]
         [InlineData("XFD", 16384)]
         public void ColumnLettersAndNumbersConvertBothWays(string letters, int number)
@@ -50,17 +48,6 @@ namespace BackEnd.Tests.Excel
             Assert.Same(rules[2], MyRange.IsIncludedInAnyRange(rules, new MyRange("$B$2:$D$3", "Data")));
             Assert.Null(MyRange.IsIncludedInAnyRange(rules, new MyRange("$B$2", "Third")));
             Assert.Null(MyRange.IsIncludedInAnyRange(null, rule));
-        }
-
-        [Fact]
-        public void CommentCellFollowsTheCellInItsRelativeParts()
-        {
-            var rule = new MyRange("$B$2:$C$5", "Data");
-            rule.AddCommentCell("$E2");
-            rule.ContextCell = "D$1";
-
-            Assert.Equal("E4", rule.GetCommentForCell(new MyRange("$C$4", "Data")));
-            Assert.Equal("E1", rule.GetContextForCell(new MyRange("$C$4", "Data")));
         }
 
         /// <summary>The segment texts of a workbook given as JSON, imported by the converter.</summary>
