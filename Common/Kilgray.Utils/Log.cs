@@ -10,7 +10,7 @@ namespace Kilgray.Utils
     {
         private static readonly object logLock = new object();
 
-        public static string LogFilePath { get; set; } = Path.Combine(TempPathHelper.GetTempPathC(), "RentaZo.log");
+        private static readonly string logFilePath = Path.Combine(TempPathHelper.GetTempPathC(), "RentaZo.log");
 
         public static void WriteInfo(string message)
         {
@@ -28,7 +28,7 @@ namespace Kilgray.Utils
             {
                 try
                 {
-                    File.AppendAllText(LogFilePath, $"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} {level} {message}{Environment.NewLine}");
+                    File.AppendAllText(logFilePath, $"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} {level} {message}{Environment.NewLine}");
                 }
                 catch (IOException)
                 {

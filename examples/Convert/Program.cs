@@ -86,7 +86,7 @@ namespace Convert
             return 0;
         }
 
-        private static void printMessages(CharacterBasedConverterBase converter)
+        internal static void printMessages(CharacterBasedConverterBase converter)
         {
             foreach (var m in converter.ProgressMessages)
             {

@@ -32,8 +32,7 @@ namespace Convert
             }
             finally
             {
-                foreach (var m in converter.ProgressMessages)
-                    Console.WriteLine((m.IsWarning ? "warning: " : "") + m.Message);
+                Program.printMessages(converter);
             }
             return 0;
         }
