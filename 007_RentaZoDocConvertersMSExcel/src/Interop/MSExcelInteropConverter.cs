@@ -1399,8 +1399,8 @@ namespace RentaZo.DocConverters.MSExcel.Interop
 						if (kkk >= 0)
 						{
 							ReplaceTextFrameText(tf, kkk + 1, s.Length, segmentPartStringID);
+							lastProcessedtrPos = kkk + segmentPartStringID.Length;
 						}
-						lastProcessedtrPos += segmentPartStringID.Length;
 						lastProcessedtf = tf;
 					}
 					info.structuralcontext = "Global!" + segmentPartStringID;

@@ -59,17 +59,19 @@ namespace BackEnd.Tests.Excel
         [Fact]
         public void ImportGivesTextCellsAndShapeAndLabelsTheWorkingCopy()
         {
+            // Short shape parts, each of which could be found again inside the label written before it.
+            File.WriteAllText(book, File.ReadAllText(book).Replace("Sale today", "Sale\\n1\\n2"));
             var c = Converter();
             ExSegmentCollection segments = c.Import(book, work, false);
 
-            Assert.Equal(new[] { "Sale today", "Fresh bold apples", "Total", "Open daily", "Shop hours", "hours-1" }, Texts(segments));
-            ExCharFormat bold = Assert.Single(segments[1].CharFormats);
+            Assert.Equal(new[] { "Sale", "1", "2", "Fresh bold apples", "Total", "Open daily", "Shop hours", "hours-1" }, Texts(segments));
+            ExCharFormat bold = Assert.Single(segments[3].CharFormats);
             Assert.Equal((ExCharFormatType.Bold, 6, 4), (bold.FormatType, bold.Start, bold.Length));
             Assert.Contains(c.ProgressMessages, m => m.IsWarning && m.Message == RentaZo.Common.RentaZoResourceManager.Instance.GetString("ExcelImport.DocumentProtected"));
 
             string mrd = Path.Combine(work, "book.mrd");
-            Assert.Equal("L2", Cell(mrd, 1, "A1").Value);
-            Assert.Equal("L1", Cell(mrd, 1, "A1").Worksheet.Shapes[1].TextFrame.Characters(1, 0).Text);
+            Assert.Equal("L4", Cell(mrd, 1, "A1").Value);
+            Assert.Equal("L1\nL2\nL3", Cell(mrd, 1, "A1").Worksheet.Shapes[1].TextFrame.Characters(1, 0).Text);
             Assert.Equal("#0F0VVH;2;Prices!A3A3;Prices!C1C1;", Cell(mrd, 4, "A1").Value);
         }
 
