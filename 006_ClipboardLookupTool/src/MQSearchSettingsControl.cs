@@ -533,7 +533,8 @@ namespace ClipboardLookupTool
             // create binding to grids
             dgrvTMPenalties.DataSource = this.penaltySourceData;
 
-            dgrvTMs.DataSource = this.usedTMsSourceData;
+            this.filterTMDataSource();
+            dgrvTMs.DataSource = bsTMList;
         }
 
 

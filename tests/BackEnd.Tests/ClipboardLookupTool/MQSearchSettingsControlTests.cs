@@ -245,7 +245,7 @@ namespace BackEnd.Tests.ClipboardLookupTool
 
             Assert.Equal("en", find<ComboBox>(next, "cmbSource").SelectedValue);
             Assert.Equal("de", find<ComboBox>(next, "cmbTarget").SelectedValue);
-            Assert.Equal(new[] { "True", "True", "False" }, column(next, "dgrvTMs", "colSearch"));
+            Assert.Equal(new[] { "True", "True" }, column(next, "dgrvTMs", "colSearch"));
             Assert.Equal(75, find<NumericUpDown>(next, "numMatchRate").Value);
             Assert.Equal(5, find<NumericUpDown>(next, "numAlignmentPenalty").Value);
             Assert.Equal(2, find<ComboBox>(next, "cmbTagStrictness").SelectedIndex);
