@@ -11,7 +11,7 @@ namespace RentaZo.DocConverters.PowerPointInteropWrappers
 {
     public class ShapesWrapper
     {
-        private readonly List<ShapeWrapper> shapes;
+        internal readonly List<ShapeWrapper> shapes;
 
         internal ShapesWrapper(List<ShapeWrapper> shapes)
         {
@@ -80,7 +80,9 @@ namespace RentaZo.DocConverters.PowerPointInteropWrappers
                     break;
                 case "group":
                     shape.Type = MsoShapeTypeWrapper.msoGroup;
-                    shape.GroupItems = ShapesWrapper.Load(json["items"], owner);
+                    shape.items = ShapesWrapper.Load(json["items"], owner);
+                    // As in PowerPoint, GroupItems lists the shapes of nested groups in their place, not the nested groups.
+                    shape.GroupItems = new ShapesWrapper(shape.items.shapes.SelectMany(s => s.GroupItems != null ? s.GroupItems.shapes : new List<ShapeWrapper> { s }).ToList());
                     break;
                 default:
                     return TextBox(new TextFrameWrapper(owner, json["runs"]));
@@ -103,7 +105,7 @@ namespace RentaZo.DocConverters.PowerPointInteropWrappers
                 case MsoShapeTypeWrapper.msoTable:
                     return new JObject(new JProperty("type", "table"), new JProperty("cells", Table.ToJson()));
                 case MsoShapeTypeWrapper.msoGroup:
-                    return new JObject(new JProperty("type", "group"), new JProperty("items", GroupItems.ToJson()));
+                    return new JObject(new JProperty("type", "group"), new JProperty("items", items.ToJson()));
                 default:
                     return new JObject(new JProperty("runs", TextFrame.ToJson()));
             }
@@ -123,6 +125,9 @@ namespace RentaZo.DocConverters.PowerPointInteropWrappers
         public TableWrapper Table { get; private set; }
 
         public ShapesWrapper GroupItems { get; private set; }
+
+        /// <summary>A group's direct items, as the file holds them.</summary>
+        private ShapesWrapper items;
     }
 
     public class TextEffectFormatWrapper
