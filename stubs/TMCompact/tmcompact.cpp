@@ -617,11 +617,15 @@ bool run(const std::string& name, const json& c, json& rep) {
     if (name == "TMECommit") {
         if (B(mutableProps(*t), "readOnly")) return fail(rep, "TM is read-only.");
         std::string before = es.dump();
+        auto renew = [&](json& x, json e) {  // the new version's ID takes the old one's place in the session
+            uint64_t old = U(x, "ID"); replaceVersion(*t, x, e);
+            std::replace(v->second.ids.begin(), v->second.ids.end(), old, U(x, "ID"));
+        };
         for (auto& op : at(c, "operations")) {
             int type = (int)I(op, "type"); std::vector<uint64_t> ids = scoped(v->second, at(op, "scope"));
             uint64_t id, root;
             if (type == 0) addEntry(*t, at(op, "entry"), id, root);
-            if (type == 2) if (json* x = byRoot(*t, U(at(op, "entry"), "rootId"))) replaceVersion(*t, *x, clean(at(op, "entry")));
+            if (type == 2) if (json* x = byRoot(*t, U(at(op, "entry"), "rootId"))) renew(*x, clean(at(op, "entry")));
             for (size_t i = es.size(); i-- > 0;) {
                 if (!std::count(ids.begin(), ids.end(), U(es[i], "ID"))) continue;
                 json& x = es[i];
@@ -633,7 +637,7 @@ bool run(const std::string& name, const json& c, json& rep) {
                             if (e.contains(sd)) e[sd]["text"] = N(replaceText(W(text(e, sd)), W(S(op, "oldText")), W(S(op, "newText")), B(op, "caseSensitive"), B(op, "onlyWholeWords")));
                 if (type == 4) for (auto sd : {"source", "target"}) if (e.contains(sd)) removeTags(e[sd], (int)I(op, "tagRemoveType"), S(op, "tagToRemove"));
                 if (type == 5 && at(op, "metas").is_object()) { if (!e["metas"].is_object()) e["metas"] = json::object(); e["metas"].update(op["metas"]); }
-                if (e != clean(x)) replaceVersion(*t, x, e);
+                if (e != clean(x)) renew(x, e);
             }
         }
         bool modified = es.dump() != before;

@@ -158,10 +158,11 @@ namespace BackEnd.Tests.NGTM
             Assert.Equal(new[] { "a red door", "b red car" }, window.Select(r => r.Entry.Source.Text));
 
             var replace = new TMEOperation(new OperationScope(1), TMEOperation.ReplaceAllTypes.Source, "red", "green", false, true);
-            Assert.True(Ngtm.TMECommit(Cmd(new TMECommit("T", "h", new List<TMEOperation> { replace }))).Result.Modified);
+            var again = new TMEOperation(new OperationScope(1), TMEOperation.ReplaceAllTypes.Source, "car", "bus", false, true);
+            Assert.True(Ngtm.TMECommit(Cmd(new TMECommit("T", "h", new List<TMEOperation> { replace, again }))).Result.Modified);
             Assert.Equal(1U, Ngtm.GetProperties(Cmd(new GetProperties("T"))).Result.CurrentEditorCount);
             Ngtm.TMEEnd(Cmd(new TMEEnd("T", "h")));
-            Assert.Contains("b green car", Entries("T").Select(x => x.Source.Text));
+            Assert.Contains("b green bus", Entries("T").Select(x => x.Source.Text));
             Assert.Throws<NGTMWrapperException>(() => Ngtm.TMEWindow(Cmd(new TMEWindow("T", "h", new List<int> { 0 }))));
         }
 
