@@ -26,7 +26,7 @@ static class Program
             var a = new List<string> { args[i++] };
             while (i < args.Length && !Names.Contains(args[i])) a.Add(args[i++]);
             try { Run(ngtm, a); }
-            catch (NGTMWrapperException e) { failures++; Console.WriteLine("  error: " + e.Message); }
+            catch (Exception e) when (e is NGTMWrapperException || e is InvalidOperationException) { failures++; Console.WriteLine("  error: " + e.Message); }
         }
         ngtm.UnInit();
         return failures == 0 ? 0 : 1;
