@@ -20,6 +20,7 @@ namespace TortaliaHost
 
         public static int Main(string[] args)
         {
+            System.Windows.Forms.Application.EnableVisualStyles();
             var settingsFile = "tortalia-settings.json";
             if (args.Length >= 2 && args[0] == "--settings")
             {
