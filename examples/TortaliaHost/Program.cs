@@ -20,7 +20,6 @@ namespace TortaliaHost
 
         public static int Main(string[] args)
         {
-            System.Windows.Forms.Application.EnableVisualStyles();
             var settingsFile = "tortalia-settings.json";
             if (args.Length >= 2 && args[0] == "--settings")
             {
@@ -40,6 +39,7 @@ namespace TortaliaHost
             switch (args[0])
             {
                 case "options":
+                    System.Windows.Forms.Application.EnableVisualStyles();
                     File.WriteAllText(settingsFile, serializer.Serialize(plugin.EditOptions(null, settings)));
                     Console.WriteLine("Settings saved to " + settingsFile);
                     return 0;
