@@ -79,6 +79,7 @@ namespace DraviRio
             tbAPIKey.Text = Options.SecureSettings.APIKey;
             tbLogPath.Text = Options.GeneralSettings.logPath;
             cbLogEnabled.Checked = Options.GeneralSettings.logEnabled;
+            tbLogPath.Enabled = Options.GeneralSettings.logEnabled;
             UpdateFormValues();
             cbLogEnabled.CheckedChanged += chLogEnabled_CheckedChanged;
         }
@@ -108,15 +109,20 @@ namespace DraviRio
         /// </summary>
         private void TortaliaMTOptionsForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Options are changed only on OK. SetGroup and SetEngines can still cancel the close.
+            // Options are changed only on an OK that closes the dialog. SetEngines and SetGroup
+            // can still cancel the close, and SetEngines writes only a valid selection.
             if (this.DialogResult == System.Windows.Forms.DialogResult.OK)
             {
-                Options.GeneralSettings.BaseURL = this.tbBaseURL.Text;
-                Options.SecureSettings.APIKey = this.tbAPIKey.Text;
-                Options.GeneralSettings.logEnabled = this.cbLogEnabled.Checked;
-                Options.GeneralSettings.logPath = this.tbLogPath.Text;
-                SetGroup(ref e);
                 SetEngines(ref e);
+                if (!e.Cancel)
+                    SetGroup(ref e);
+                if (!e.Cancel)
+                {
+                    Options.GeneralSettings.BaseURL = this.tbBaseURL.Text;
+                    Options.SecureSettings.APIKey = this.tbAPIKey.Text;
+                    Options.GeneralSettings.logEnabled = this.cbLogEnabled.Checked;
+                    Options.GeneralSettings.logPath = this.tbLogPath.Text;
+                }
             }
         }
 

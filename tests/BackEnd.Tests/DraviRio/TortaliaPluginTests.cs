@@ -159,6 +159,27 @@ namespace BackEnd.Tests.DraviRio
             Assert.Equal(new[] { "tortalia-by-rentazo-plugin-settings.html" }, ((HelpRecorder)plugin.Environment).Topics);
         }
 
+        // OK without an engine keeps the dialog open; Cancel then leaves the stored settings as they were.
+        [Fact]
+        public void OptionsDialog_OkWithoutEngineThenCancel_KeepsTheSettings()
+        {
+            var url = StartService();
+            string status = null;
+
+            var stored = RunDialog(Settings("http://127.0.0.1:1", "old-key", false), new List<string>(), form =>
+            {
+                Connect(form, url, "test-key");
+                Field<Button>(form, "btnOK").PerformClick();
+                status = Field<Label>(form, "tbAPIKeyValidation").Text;
+                Field<Button>(form, "btnCancel").PerformClick();
+            });
+
+            var options = new TortaliaMTOptions(stored);
+            Assert.Equal("Choose an engine.", status);
+            Assert.Equal(("http://127.0.0.1:1", "old-key"), (options.GeneralSettings.BaseURL, options.SecureSettings.APIKey));
+            Assert.Null(options.GeneralSettings.group);
+        }
+
         // Job 3: the host translates a batch through the engine's lookup session; a pair without an engine fails.
         [Fact]
         public void Translation_TranslatesTheBatchAndRefusesAPairWithoutEngine()
