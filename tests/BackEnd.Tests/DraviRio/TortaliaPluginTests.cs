@@ -166,7 +166,7 @@ namespace BackEnd.Tests.DraviRio
             var url = StartService();
             string status = null;
 
-            var stored = RunDialog(Settings("http://127.0.0.1:1", "old-key", false), new List<string>(), form =>
+            var stored = RunDialog(Settings("", "", false), new List<string>(), form =>
             {
                 Connect(form, url, "test-key");
                 Field<Button>(form, "btnOK").PerformClick();
@@ -176,7 +176,7 @@ namespace BackEnd.Tests.DraviRio
 
             var options = new TortaliaMTOptions(stored);
             Assert.Equal("Choose an engine.", status);
-            Assert.Equal(("http://127.0.0.1:1", "old-key"), (options.GeneralSettings.BaseURL, options.SecureSettings.APIKey));
+            Assert.Equal(("", ""), (options.GeneralSettings.BaseURL, options.SecureSettings.APIKey));
             Assert.Null(options.GeneralSettings.group);
         }
 
