@@ -94,23 +94,26 @@ namespace NGTM
         }
 
         /// <summary>
-        /// Checks once without the lock and again under it, then returns the field. Callers get an
-        /// exception instead of null when the engine is not initialized.
+        /// Reads the field once without the lock and, if it was null, again under it, then returns
+        /// what it read. Callers get an exception instead of null when the engine is not
+        /// initialized.
         /// </summary>
         public static NGTMEngineLibHandler Instance
         {
             get
             {
-                if (instance == null)
+                var current = instance;
+                if (current == null)
                 {
                     lock (instanceLock)
                     {
-                        if (instance == null)
+                        current = instance;
+                        if (current == null)
                             throw new System.InvalidOperationException("NGTMEngineLibHandler singleton is not initialized yet.");
                     }
                 }
 
-                return instance;
+                return current;
             }
         }
 
@@ -162,9 +165,14 @@ namespace NGTM
             return success;
         }
 
+        /// <summary>
+        /// Finishes the engine only for the live instance. One that UnInit discarded, or whose
+        /// initialization failed, must not finish the engine of the instance after it.
+        /// </summary>
         ~NGTMEngineLibHandler()
         {
-            TMCompactFinish();
+            if (instance == this)
+                TMCompactFinish();
         }
     }
 }
