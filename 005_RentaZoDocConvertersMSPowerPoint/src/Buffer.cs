@@ -41,12 +41,15 @@ namespace RentaZo.DocConverters.MSPowerPoint.Interop
 
 		public void ClearTextBoxValue(ShapeWrapper tb)
 		{
-			// Walks backwards so that RemoveAt does not shift the items still to be checked.
+			// Walks backwards so that RemoveAt does not shift the items still to be checked. The read
+			// cursor moves back with each removed item that lies before it.
 			for (int i = this.list.Count - 1; i >= 0; i--)
 			{
 				if (((LetterItem)this.list[i]).TextBox == tb)
 				{
 					this.list.RemoveAt(i);
+					if (i < this.nextCharToGet)
+						this.nextCharToGet--;
 				}
 			}
 		}

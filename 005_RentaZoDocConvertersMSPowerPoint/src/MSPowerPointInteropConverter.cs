@@ -868,7 +868,8 @@ namespace RentaZo.DocConverters.MSPowerPoint.Interop
           // Characters lost by the swap, for example 12 for a 15-character part replaced by "L17".
           // The preview uses it to restore about the original width.
           mtr.numOfRemovedChars = searchString.Length - segmentPartStringID.Length;
-          ModifiedTextRangeList.Add(mtr);
+          // The list is kept only in interactive runs.
+          ModifiedTextRangeList?.Add(mtr);
           string fontName = finding.Font.Name;
           // Setting Text can change the run's font, so the name read before is put back.
           finding.Text = segmentPartStringID;
@@ -993,6 +994,11 @@ namespace RentaZo.DocConverters.MSPowerPoint.Interop
                 RentaZoResourceManager.Instance.GetString("DocConverters.CreatePreviewFilesError") + ex.Message;
               AddMessageToProgressDlg(warning, true);
             }
+            finally
+            {
+              // A preview that failed, timed out or was cancelled leaves PowerPoint open.
+              ClosePowerPoint();
+            }
 
           }
         }
@@ -1039,7 +1045,7 @@ namespace RentaZo.DocConverters.MSPowerPoint.Interop
         Thread.Sleep(10);
       }
 
-      if (ModifiedTextRangeList.Count > 0)
+      if (ModifiedTextRangeList != null && ModifiedTextRangeList.Count > 0)
       {
         // Walked from the last range back to the first. Each range is padded with filler
         // characters so the preview keeps roughly the original text length.
@@ -1126,7 +1132,7 @@ namespace RentaZo.DocConverters.MSPowerPoint.Interop
         }
         FileSystem.Directory.Delete(contentDirs[0]);
       }
-      this.ProgressN = 1000;
+      this.ProgressN = MaxProgress;
 
     }
 
@@ -1146,8 +1152,7 @@ namespace RentaZo.DocConverters.MSPowerPoint.Interop
 
     /// <summary>
     /// Returns the next "L" followed by at least one digit, starting at intcuridx, and moves
-    /// intcuridx just past it. An 'L' with no digits after it returns "" even if a label comes
-    /// later.
+    /// intcuridx just past it. An 'L' with no digits after it is passed over.
     /// </summary>
     private string FindNextLab(string src, ref int intcuridx)
     {
@@ -1166,7 +1171,7 @@ namespace RentaZo.DocConverters.MSPowerPoint.Interop
       intcuridx = fp;
       if ((fp - fp2) < 2)
       {
-        return "";
+        return FindNextLab(src, ref intcuridx);
       }
       return src.Substring(fp2, fp - fp2);
     }

@@ -1,4 +1,5 @@
 using RentaZo.DocConverters.MSPowerPoint.Interop;
+using RentaZo.DocConverters.PowerPointInteropWrappers;
 using Xunit;
 
 namespace BackEnd.Tests.PowerPoint
@@ -42,6 +43,21 @@ namespace BackEnd.Tests.PowerPoint
             Assert.Equal('\uE033', buffer[buffer.GetIndexOfChar(2)].Char);
             Assert.Equal(0, buffer.GetIndexOfChar(3));
             Assert.Equal(-1, buffer.GetIndexOfChar(4));
+        }
+
+        [Fact]
+        public void ClearingAShapeRead_KeepsTheUnreadItemsOfTheNext()
+        {
+            Buffer buffer = new Buffer(new MSPowerPointInteropConverter());
+            ShapeWrapper first = new ShapeWrapper();
+            buffer.SetTextBoxValue(first);
+            buffer.AddChar('a', false);
+            buffer.SetTextBoxValue(new ShapeWrapper());
+            buffer.AddChar('b', false);
+            buffer.GetChar();
+
+            buffer.ClearTextBoxValue(first);
+            Assert.Equal("b", readAll(buffer));
         }
     }
 }

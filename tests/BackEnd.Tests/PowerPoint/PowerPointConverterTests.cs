@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Kilgray.Utils;
+using RentaZo.Common;
 using RentaZo.DocConverterFramework.Sdk;
 using RentaZo.DocConverters.MSPowerPoint.Interop;
 using RentaZo.DocConverters.PowerPointInteropWrappers;
@@ -121,6 +123,38 @@ namespace BackEnd.Tests.PowerPoint
             Assert.Equal("Ausverkauf", p.Slides.Index(2).Shapes.Item(2).TextEffect.Text);
         }
 
+        [Fact]
+        public void ImportInANonInteractiveRun_LabelsTheWorkingCopy_AndWritesThePreview()
+        {
+            string file = write("{\"runs\":[{\"text\":\"Body\"}]}");
+            AppDefines.RunningInNonInteractiveEnvironment = true;
+            try
+            {
+                Assert.Equal(new[] { "Body" }, import(file, preview: true).Select(s => s.Text));
+            }
+            finally
+            {
+                AppDefines.RunningInNonInteractiveEnvironment = false;
+            }
+            Assert.Equal("L1", text(open(mrd(file)), 1, 1).Text);
+            Assert.True(File.Exists(Path.Combine(dir, "work", "in.preview", "slide0001.htmlp")));
+        }
+
+        [Fact]
+        public void FailedPreview_IsReported_AndClosesThePresentation()
+        {
+            // A file where the preview folder should go makes the preview fail.
+            Directory.CreateDirectory(Path.Combine(dir, "work"));
+            File.WriteAllText(Path.Combine(dir, "work", "deck.preview"), "");
+            MSPowerPointInteropConverter converter = new MSPowerPointInteropConverter();
+
+            import(deck(), preview: true, converter: converter);
+
+            Assert.Contains(converter.ProgressMessages, m => m.IsWarning && m.Message.StartsWith(RentaZoResourceManager.Instance.GetString("DocConverters.CreatePreviewFilesError")));
+            // The converter's next import opens its own file, not the presentation left over.
+            Assert.Equal(new[] { "Body" }, import(write("{\"runs\":[{\"text\":\"Body\"}]}"), converter: converter).Select(s => s.Text));
+        }
+
         private class CancellingConverter : MSPowerPointInteropConverter
         {
             private int read;
@@ -193,6 +227,19 @@ namespace BackEnd.Tests.PowerPoint
             file = write("{\"runs\":[{\"text\":\"Body\"}]}", master.Replace("Foot", ""));
             Assert.Equal(new[] { "Title", "Body" }, import(file, master: true).Select(s => s.Text));
             Assert.Equal("FT;M", open(mrd(file)).SlideMaster.Name);
+        }
+
+        [Fact]
+        public void Export_GoesOnPastAnLWithoutDigits()
+        {
+            // "Lastsale" is not found across the \r, so the text effect keeps it before the label L2.
+            string file = write("{\"type\":\"textEffect\",\"text\":\"Last\\rsale\\u000bnow\"}");
+            import(file);
+            Assert.Equal("Last\rsale\vL2", open(mrd(file)).Slides.Index(1).Shapes.Item(1).TextEffect.Text);
+
+            string target = export(file, new[] { segment("Schlussverkaufjetzt", new[] { "1", "2" }, new[] { 14, 19 }) });
+
+            Assert.Equal("Last\rsale\vjetzt", open(target).Slides.Index(1).Shapes.Item(1).TextEffect.Text);
         }
 
         [Fact]
