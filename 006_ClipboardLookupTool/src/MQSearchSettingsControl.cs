@@ -355,7 +355,7 @@ namespace ClipboardLookupTool
             // Example with w = 636: the name column is floor(586 × 0.4) − 3 = 231, the path column
             // is floor(586 × 0.2) − 2 = 115, and the source column is (636 − 50 − 231 − 115) / 2 −
             // 8 = 112. The target column fills the rest.
-            int w = this.dgrvTMPenalties.ClientSize.Width;
+            int w = this.dgrvTMs.ClientSize.Width;
 
             this.colSearch.Width = 50;
             this.colTMName.Width = (int) Math.Floor((w - this.colSearch.Width) * 0.4) - 3;
