@@ -115,8 +115,8 @@ namespace RentaZo.DocConverters.MSExcel
 
 		public int GetIndexOfChar(int reverseidx)
 		{
-			// Gets the real index of reverseidx'th (beginning from zero)
-			// character in the buffer starting from position
+			// Gets the real index of reverseidx'th (counting from one)
+			// character back in the buffer from position
 			// nextCharToGet.
 			for(int c=nextCharToGet-1;c>=0;c--)
 			{

@@ -1332,11 +1332,19 @@ namespace RentaZo.DocConverters.MSExcel.Interop
 						if (ExcelComAppHolder.App != null)
 						{
 							var saveFormat = XlFileFormatWrapper.xlOpenXMLWorkbookMacroEnabled;
-							var wb = ExcelComAppHolder.App.Workbooks.Open(filePath, ReadOnly: true);
-							wb.SaveAs(savedXlsmPath, saveFormat, Accessmode: XlSaveAsAccessModeWrapper.xlNoChange);
-							wb.Close(false);
-							ExcelComAppHolder.App.Quit();
-							ExcelComAppHolder.App = null;
+							WorkbookWrapper wb = null;
+							// The workbook is closed and Excel quit even when opening or saving throws.
+							try
+							{
+								wb = ExcelComAppHolder.App.Workbooks.Open(filePath, ReadOnly: true);
+								wb.SaveAs(savedXlsmPath, saveFormat, Accessmode: XlSaveAsAccessModeWrapper.xlNoChange);
+							}
+							finally
+							{
+								wb?.Close(false);
+								ExcelComAppHolder.App.Quit();
+								ExcelComAppHolder.App = null;
+							}
 						}
 					}
 
@@ -1431,7 +1439,8 @@ namespace RentaZo.DocConverters.MSExcel.Interop
 					mr.numOfRemovedChars = s.Length - segmentPartStringID.Length;
 					if (s[0] == '=')
 						mr.numOfRemovedChars = (int)((double)mr.numOfRemovedChars * 1.5);
-					ModifiedRangeList.Add(mr);
+					// The list is kept only in interactive runs.
+					ModifiedRangeList?.Add(mr);
 
 					if (!longcell && lindex.Cell.Value.GetType() == typeof(string) && ((string)lindex.Cell.Value).Length - mr.numOfRemovedChars >= 255)
 					{
@@ -1537,14 +1546,18 @@ namespace RentaZo.DocConverters.MSExcel.Interop
 						else
 							throw new Exception(msg);
 					}
-					try
+					finally
 					{
-						destApp.Quit();
-						destApp.ReleaseComObject();
-						destApp = null;
-					}
-					catch
-					{
+						// Excel is quit also when closing the workbook failed.
+						try
+						{
+							destApp.Quit();
+							destApp.ReleaseComObject();
+							destApp = null;
+						}
+						catch
+						{
+						}
 					}
 				}
 				// The collection is forced so that released COM wrappers let the Excel processes

@@ -76,6 +76,21 @@ namespace BackEnd.Tests.Excel
         }
 
         [Fact]
+        public void ImportInANonInteractiveRunLabelsTheWorkingCopy()
+        {
+            Kilgray.Utils.AppDefines.RunningInNonInteractiveEnvironment = true;
+            try
+            {
+                Assert.Equal(new[] { "Sale today", "Fresh bold apples", "Total", "Open daily", "Shop hours", "hours-1" }, Texts(Converter().Import(book, work, false)));
+            }
+            finally
+            {
+                Kilgray.Utils.AppDefines.RunningInNonInteractiveEnvironment = false;
+            }
+            Assert.Equal("L2", Cell(Path.Combine(work, "book.mrd"), 1, "A1").Value);
+        }
+
+        [Fact]
         public void ImportWithPreviewWritesAPreviewPagePerSheet()
         {
             Converter().Import(book, work, true);
